@@ -2,6 +2,7 @@ namespace BusinessLogic
 {
     using System;
     using System.Data;
+    using System.Data.Entity;
 
     /// <summary>
     /// Event data for a changed customer, carrying the entity and the Entity Framework state it was
