@@ -87,7 +87,7 @@ namespace BusinessLogic
                 }
 
                 // Calculate the total for the customer and all their current orders
-                decimal outstandingTotal = cust.Orders.Where(oo => oo.OrderStateId >= 20 && oo.OrderStateId < 30).Sum(oo => oo.Total);
+                decimal outstandingTotal = cust.Orders.Where(oo => oo.OrderStateId >= (int)OrderStateEnum.Shipped && oo.OrderStateId < (int)OrderStateEnum.PaymentRecieved).Sum(oo => oo.Total);
 
                 // Create the order, where the payment is being made
                 Order thisRequest = new Order { KundeNr = customer.CustomerId, 
@@ -99,7 +99,7 @@ namespace BusinessLogic
                                                 LeveringGade = order.LeveringGade, 
                                                 LeveringPostNr = order.LeveringPostNr, 
                                                 LeveringBy = order.LeveringBy, 
-                                                OrderStateId = 1
+                                                OrderStateId = (int)OrderStateEnum.StandingValidationFailed
                                                };
                 
                 // Add the order to the customers order list
@@ -125,13 +125,13 @@ namespace BusinessLogic
                 {
                     // State 15 marks a credit-approved order; a refused order stays at 1 but is
                     // still saved.
-                    thisRequest.OrderStateId = 15;
+                    thisRequest.OrderStateId = (int)OrderStateEnum.StandingValidated;
                     report.IsStandingValid = true;
                 }
                 else
                 {
                     // State 1 is kept explicitly so a refused order never advances.
-                    thisRequest.OrderStateId = 1;
+                    thisRequest.OrderStateId = (int)OrderStateEnum.StandingValidationFailed;
                     report.IsStandingValid = false;
                     report.BadStandingReason = "Credit limit exceeded";
                 }
@@ -213,7 +213,7 @@ namespace BusinessLogic
                 if(order != null)
                 {
                     // State 20 puts the order into the outstanding total used by the credit check.
-                    order.OrderStateId = 20;
+                    order.OrderStateId = (int)OrderStateEnum.Shipped;
                     
                     entities.SaveChanges();
                 }
@@ -239,7 +239,7 @@ namespace BusinessLogic
                 Order order = entities.Orders.FirstOrDefault(oo => oo.OrdreId == orderId);
                 if( order != null)
                 {
-                    order.OrderStateId = 25;
+                    order.OrderStateId = (int)OrderStateEnum.Invoiced;
                     entities.SaveChanges();
                 }
             }
