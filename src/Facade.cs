@@ -39,16 +39,12 @@ namespace BusinessLogic
 
         public int GetNextOrderNumber()
         {
-            // Returns -1 only if the sequence query yields no row.
-            int nextOrderNumber = -1;
-
             using(var entities = new SOLDEVOEntities())
             {
                 // Reads the database sequence, so numbers stay unique across processes but gaps
                 // are possible.
-                nextOrderNumber =  entities.Database.SqlQuery<int>("SELECT NEXT VALUE FOR OrderNumber").FirstOrDefault(); 
+                return entities.Database.SqlQuery<int>("SELECT NEXT VALUE FOR OrderNumber").FirstOrDefault(); 
             }
-            return nextOrderNumber;
         }
 
         public StandingReport IsStandingValid(XDocument orderDocument)
@@ -270,8 +266,7 @@ namespace BusinessLogic
                 {
                     // Persistent delivery keeps the message on the broker across restarts.
                     producer.DeliveryMode = MsgDeliveryMode.Persistent;
-                    String docString = xmlstring.ToString();
-                    ITextMessage message = session.CreateTextMessage(docString);
+                    ITextMessage message = session.CreateTextMessage(xmlstring.ToString());
                     producer.Send(message);
                 }
             }

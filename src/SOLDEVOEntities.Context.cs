@@ -16,7 +16,6 @@ namespace BusinessLogic
         public override int SaveChanges()
         {
             int result;
-            var frame = new System.Diagnostics.StackFrame();
             // Only the immediate caller's method name is checked, so a save made from a method
             // named UpdateCustomer raises no customer notifications, and renaming that method
             // changes this behaviour.
@@ -28,8 +27,6 @@ namespace BusinessLogic
 
             else
             {
-
-                bool autoDetectChanges = Configuration.AutoDetectChangesEnabled;
 
                 // This query runs lazily, so it must be enumerated before base.SaveChanges, which
                 // resets saved entries to Unchanged. Notifications are raised before the save,
