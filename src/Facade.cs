@@ -52,8 +52,8 @@ namespace BusinessLogic
             StandingReport report = new StandingReport();
             
             // Deserialize the order document and pick out customer, details and orderlines
-            XmlSerializer xsSubmit = new XmlSerializer(typeof(OrderType));
-            OrderType orderType = (OrderType)xsSubmit.Deserialize(orderDocument.CreateReader());
+            XmlSerializer serializer = new XmlSerializer(typeof(OrderType));
+            OrderType orderType = (OrderType)serializer.Deserialize(orderDocument.CreateReader());
             CustomerOrderType customer = orderType.Customer;
             OrderDetailsType order = orderType.OrderDetails;
             // Throws NullReferenceException if the document has no OrderDetails; a missing
@@ -66,7 +66,7 @@ namespace BusinessLogic
             using(var entities = new SOLDEVOEntities())
             {
                 // Look up the customer from the database
-                var cust = entities.Customers.FirstOrDefault(cust2 => cust2.TelefonNr == customer.CustomerId);
+                var cust = entities.Customers.FirstOrDefault(c => c.TelefonNr == customer.CustomerId);
                 // Check if customer even exists in the database
                 if (cust == null)
                 {
@@ -144,13 +144,13 @@ namespace BusinessLogic
             CustomerUpdateReport report = new CustomerUpdateReport();
             report.IsSuccesfull = true;
 
-            XmlSerializer xsSubmit = new XmlSerializer(typeof(CustomerType));
-            CustomerType ct = (CustomerType)xsSubmit.Deserialize(customerDocument.CreateReader());
+            XmlSerializer serializer = new XmlSerializer(typeof(CustomerType));
+            CustomerType ct = (CustomerType)serializer.Deserialize(customerDocument.CreateReader());
 
             using (var entities = new SOLDEVOEntities())
             {
                 var cust = entities.Customers.FirstOrDefault(
-                    ct1 => ct1.TelefonNr == ct.CustomerId 
+                    c => c.TelefonNr == ct.CustomerId 
                     );
 
                     // Existing customers keep Approved, CreditLimit and Oprettet. Only contact and
@@ -195,16 +195,16 @@ namespace BusinessLogic
         public ShipOrderReport OrderShipped(XDocument doc )
         {
 
-            ShipOrderReport sor = new ShipOrderReport();
-            sor.IsSuccesfull = true;
+            ShipOrderReport report = new ShipOrderReport();
+            report.IsSuccesfull = true;
             
-            XmlSerializer xsSubmit = new XmlSerializer(typeof(OrderType));
-            OrderType ot = (OrderType)xsSubmit.Deserialize(doc.CreateReader());
+            XmlSerializer serializer = new XmlSerializer(typeof(OrderType));
+            OrderType orderType = (OrderType)serializer.Deserialize(doc.CreateReader());
 
             using (var entities = new SOLDEVOEntities())
             {
                 // fetch the order from DB
-                var order = entities.Orders.FirstOrDefault(oo => oo.OrdreId == ot.OrderDetails.OrdreId);
+                var order = entities.Orders.FirstOrDefault(oo => oo.OrdreId == orderType.OrderDetails.OrdreId);
 
                 if(order != null)
                 {
@@ -215,13 +215,13 @@ namespace BusinessLogic
                 }
                 else
                 {
-                    sor.IsSuccesfull = false;
-                    sor.ErrorReason = "Invalid OrderId";
-                    sor.OrderId = ot.OrderDetails.OrdreId;
+                    report.IsSuccesfull = false;
+                    report.ErrorReason = "Invalid OrderId";
+                    report.OrderId = orderType.OrderDetails.OrdreId;
                 }
             }
 
-            return sor;
+            return report;
         }
 
 
@@ -244,15 +244,15 @@ namespace BusinessLogic
 
         internal void NotifyCustomerChanged(CustomerChangedEventArgs e)
         {
-            var o = ModelToDto.FillCustomerType(e.Customer);
+            var customerType = ModelToDto.FillCustomerType(e.Customer);
 
             var xmlstring = new StringWriter();
-            XmlSerializer xsSubmit = new XmlSerializer(typeof(CustomerType));
+            XmlSerializer serializer = new XmlSerializer(typeof(CustomerType));
             var ns = new XmlSerializerNamespaces();
             // An empty prefix and namespace stop the serializer from writing the default xsi and
             // xsd declarations.
             ns.Add("","");
-            xsSubmit.Serialize(xmlstring, o, ns);
+            serializer.Serialize(xmlstring, customerType, ns);
 
             // A new connection is opened for every notification and closed afterwards.
             ConnectionFactory factory = new ConnectionFactory("tcp://localhost:61616");

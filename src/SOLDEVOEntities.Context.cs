@@ -31,18 +31,18 @@ namespace BusinessLogic
                 // This query runs lazily, so it must be enumerated before base.SaveChanges, which
                 // resets saved entries to Unchanged. Notifications are raised before the save,
                 // even if it then fails.
-                IEnumerable<DbEntityEntry> customerEntities = ChangeTracker.Entries().Where(e =>
+                IEnumerable<DbEntityEntry> customerEntries = ChangeTracker.Entries().Where(e =>
                 (e.State == EntityState.Added
                        || e.State == EntityState.Modified) && e.Entity != null && e.Entity is Customer);
 
-                foreach (DbEntityEntry addedCustomer in customerEntities)
+                foreach (DbEntityEntry customerEntry in customerEntries)
                 {
-                    Customer customer = addedCustomer.Entity as Customer;
-                    switch (addedCustomer.State)
+                    Customer customer = customerEntry.Entity as Customer;
+                    switch (customerEntry.State)
                     {
                         case EntityState.Added:
                         case EntityState.Modified:
-                            OnCustomerChanged(new CustomerChangedEventArgs(customer, addedCustomer.State));
+                            OnCustomerChanged(new CustomerChangedEventArgs(customer, customerEntry.State));
                             break;
                     }
                 }
